@@ -265,6 +265,7 @@ namespace Bradavex.Welrodor.Ruler
 			var source = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
 			source.AddHook(WndProc);
 			KeyboardHook.KeyDown += OnGlobalKeyDown;
+			KeyDown += (sender, args) => args.Handled = OnKeyDown(args.Key);
 		}
 
 		private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
