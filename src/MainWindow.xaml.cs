@@ -80,6 +80,9 @@ namespace Bradavex.Welrodor.Ruler
 				var size = newConf.Model.WindowSize;
 				sender.Width = size.Width;
 				sender.Height = size.Height;
+				// The new configuration may show or hide the hole, so the window region follows it.
+				if (sender.IsLoaded)
+					sender.InvalidateRegion(sender.Hole, EventArgs.Empty);
 			}
 		}
 
@@ -157,6 +160,9 @@ namespace Bradavex.Welrodor.Ruler
 				}
 			}
 			sender.ActiveConfiguration.Model.ScaleDisplay = display;
+			// The inner scales are kept out of the see-through part of the hole.
+			if (sender.IsLoaded)
+				sender.InvalidateRegion(sender.Hole, EventArgs.Empty);
 		}
 
 		private static void OnIsDockedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -351,13 +357,15 @@ namespace Bradavex.Welrodor.Ruler
 			var source = new WindowInteropHelper(this).Handle;
 			if (ActiveConfiguration.HasHole)
 			{
-				var start = HoleGrid.PointToScreen(new System.Windows.Point(HoleColumn.Offset + Hole.StrokeThickness, HoleRow.Offset + Hole.StrokeThickness));
+				var inner = ScaleDisplay.HasFlag(ScaleDisplay.Inner);
+				var start = HoleGrid.PointToScreen(new System.Windows.Point(HoleColumn.Offset + (inner ? InnerScaleV.Width : Hole.StrokeThickness), HoleRow.Offset + (inner ? InnerScaleH.Height : Hole.StrokeThickness)));
 				var end = HoleGrid.PointToScreen(new System.Windows.Point(HoleColumn.Offset + HoleColumn.ActualWidth - Hole.StrokeThickness, HoleRow.Offset + HoleRow.ActualHeight - Hole.StrokeThickness));
 				User32.Rect rect;
 				if (!User32.GetWindowRect(source, out rect))
 					return;
 				// The window region is the whole window minus the hole's inner rectangle, which is
-				// inset by the stroke thickness so the border stays drawn. The hole's coordinates
+				// inset by the stroke thickness so the border stays drawn, and at the top and left
+				// by the inner scales while they are shown, so they stay drawn too. The hole's coordinates
 				// are converted from screen space to window space.
 				var winRegion = Gdi32.CreateRectRgn(0, 0, rect.Width, rect.Height);
 				var boxRegion = Gdi32.CreateRectRgn((int) start.X - rect.Left, (int) start.Y - rect.Top, (int) end.X - rect.Left, (int) end.Y - rect.Top);
