@@ -587,7 +587,7 @@ namespace Bradavex.Welrodor.Ruler
 				// default item for this loop to stop.
 				while (menu.Items[1] is MenuItem)
 				{
-					((MenuItem) menu.Items[1]).Click -= OnConfigurationClick;
+					((MenuItem) menu.Items[1]).Click -= OnConfigurationListClick;
 					menu.Items.RemoveAt(1);
 				}
 			}
