@@ -460,7 +460,7 @@ namespace Bradavex.Welrodor.Ruler
 			var result = confWin.ShowDialog(ActiveConfiguration);
 			// Cancelling or closing the dialog restores a clone made beforehand, because the
 			// dialog edits the active view model directly.
-			if (!result.GetValueOrDefault() || !result.HasValue)
+			if (result != true)
 				ActiveConfiguration = ConfigurationViewModel.CreateFor(oldConfig);
 		}
 
@@ -499,7 +499,7 @@ namespace Bradavex.Welrodor.Ruler
 					ConfigurationName = { Text = _configurationName }
 				};
 				var result = win.ShowDialog();
-				if (!result.GetValueOrDefault() || !result.HasValue)
+				if (result != true)
 					break;
 				try
 				{
