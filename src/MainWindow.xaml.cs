@@ -288,7 +288,7 @@ namespace Bradavex.Welrodor.Ruler
 				// left of or above the primary one, e.g. 0xFFF6 becomes -10.
 				var point = unchecked((int) lParam.ToInt64());
 				int x = (short) point;
-				int y = (short) ((point) >> 16);
+				int y = (short) (point >> 16);
 				User32.Rect windowRect;
 				User32.GetWindowRect(hwnd, out windowRect);
 				User32.Rect clientRect;
